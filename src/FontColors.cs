@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class FontColors
+{
+	public string Name;
+	public Color Col;
+}
