@@ -40,6 +40,7 @@ public static class Scene
 		Button("EXIT", Loading);
 		
 		Transform Popup = Group("Popup 0,0", Gui);
+		Popup.localPosition = new Vector3(0, 0, 5);
 		Image("PopupImage 'Panel'", Popup, -300, -200, 600, 400, 0);
 		Text("PopupHeadText", Popup);
 		Text("PopupText", Popup);
@@ -51,6 +52,7 @@ public static class Scene
 		Transform PopupShare = Group("PopupShare", Popup);
 		Button("PopupShareFacebook", PopupShare);
 		Button("PopupShareTwitter", PopupShare);
+		Button("EXIT", Popup, null, 1); // a tap beside the popup's buttons closes it
 		
 		Transform Leaderboards = Group("Leaderboards 0,0", Gui);
 		foreach (string Name in new[] { "LeftNum", "LeftName", "LeftScore", "RightNum", "RightName", "RightScore", "Title" })
@@ -106,10 +108,10 @@ public static class Scene
 	}
 	
 	// Each button in a place of its own, in front of the scroll
-	private static void Button (string Name, Transform Parent, string Label = null)
+	private static void Button (string Name, Transform Parent, string Label = null, float Z = 2)
 	{
 		int Cell = Buttons.Count;
-		GUITexture Made = Image(Name + " B 'Button'", Parent, -470 + Cell % 8 * 118, 250 - Cell / 8 * 60, 110, 50, 2);
+		GUITexture Made = Image(Name + " B 'Button'", Parent, -470 + Cell % 8 * 118, 250 - Cell / 8 * 60, 110, 50, Z);
 		Buttons.Add(Made.gameObject);
 		
 		if (Label != null) Text(Name + "Text", Made.transform, Label);

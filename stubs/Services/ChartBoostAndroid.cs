@@ -1,4 +1,5 @@
-// Stand-in for the Chartboost ads plug-in for Android: no ad network. A cached interstitial is shown once, printed.
+// Stand-in for the Chartboost ads plug-in for Android: no ad network. A cached interstitial is shown, printed,
+// and the next one cached, as Chartboost caches by itself after a show.
 using UnityEngine;
 
 public static class ChartBoostAndroid
@@ -12,9 +13,6 @@ public static class ChartBoostAndroid
 	
 	public static void showInterstitial (string Location)
 	{
-		if (!Cached) return;
-		
-		Cached = false;
-		Debug.Log("Chartboost: interstitial shown");
+		if (Cached) Debug.Log("Chartboost: interstitial shown");
 	}
 }
