@@ -22,7 +22,7 @@ namespace UnityEngine
 		
 		internal static MethodInfo Method (object Target, string Name, int Arguments)
 		{
-			return Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			return Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.Where(Found => Found.Name == Name && Found.GetParameters().Length <= Arguments)
 				.OrderByDescending(Found => Found.GetParameters().Length).FirstOrDefault();
 		}
