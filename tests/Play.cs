@@ -23,18 +23,21 @@ public class Play : IDisposable
 	{
 		Console.SetOut(Output);
 		
-		TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
-		Free.Start();
-		int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
-		Free.Stop();
+		string Proxy = null;
 		
 		if (Online)
 		{
+			TcpListener Free = new TcpListener(IPAddress.Loopback, 0);
+			Free.Start();
+			int Port = ((IPEndPoint)Free.LocalEndpoint).Port;
+			Free.Stop();
+			
 			Server = new GameServer(Port);
 			Server.Start();
+			Proxy = "http://127.0.0.1:" + Port;
 		}
 		
-		Environment.SetEnvironmentVariable("http_proxy", Online ? "http://127.0.0.1:" + Port : null);
+		Environment.SetEnvironmentVariable("http_proxy", Proxy);
 		
 		PlayerPrefs.DeleteAll();
 		Menus.GameMode = 0;
