@@ -42,11 +42,18 @@ public class Play : IDisposable
 		PlayerPrefs.DeleteAll();
 		Menus.GameMode = 0;
 		Menus.IsTutorial = false;
-		Menus.FirstOpen = true;
 		Menus.MatchAction = "";
 		
+		Start();
+	}
+	
+	// The scene starts afresh, and the frames run until the start's LoadGame has set the menu up and, online,
+	// the device's friend code has come back
+	private void Start ()
+	{
+		Menus.FirstOpen = true;
 		Scene.Load();
-		Host.Run(Online ? 0.7f : 0.2f);
+		Until(() => !Menus.FirstOpen && (Server == null || Saver.Get("code") != ""));
 	}
 	
 	// Another working folder is another device; the scene starts there afresh
@@ -54,8 +61,14 @@ public class Play : IDisposable
 	{
 		PlayerPrefs.Save();
 		Directory.SetCurrentDirectory(Directory.CreateDirectory(Folder).FullName);
-		Scene.Load();
-		Host.Run(0.5f);
+		Start();
+	}
+	
+	// Runs the frames until Done, for 20 seconds at the most
+	protected static void Until (Func<bool> Done)
+	{
+		float End = Time.time + 20;
+		while (!Done() && Time.time < End) Host.Frame();
 	}
 	
 	protected static void Run (params string[] Commands)

@@ -10,6 +10,33 @@ public class ServerTests : Play
 	{
 	}
 	
+	// The frames run until the server has answered every call sent
+	private static void Answered ()
+	{
+		Until(() => WWW.Pending == 0);
+	}
+	
+	// Runs the commands, then the frames until the leaderboard's scores or its error have come
+	private static void Scores (params string[] Commands)
+	{
+		Run(Commands);
+		Until(() => Shown("LeaderboardsError") || !Shown("Loading"));
+	}
+	
+	// Runs the commands, then the frames until the Loading overlay is gone
+	private static void Loaded (params string[] Commands)
+	{
+		Run(Commands);
+		Until(() => !Shown("Loading"));
+	}
+	
+	// Runs the commands, then the frames until the friend code's answer has come
+	private static void Added (params string[] Commands)
+	{
+		Run(Commands);
+		Until(() => Shown("FriendAdd"));
+	}
+	
 	// A report of a match in mode 1 by another device
 	private static void Report (string Device, string Name, int Seed)
 	{
@@ -21,7 +48,7 @@ public class ServerTests : Play
 		Menus.MatchAction = new string('x', 101);
 		Saver.Set("friends", 3);
 		Menus.ReportYourSimData();
-		Host.Run(0.3f);
+		Answered();
 		Settings.DeviceID = Mine;
 		Menus.GameMode = 0;
 	}
@@ -43,23 +70,24 @@ public class ServerTests : Play
 		Assert.DoesNotContain("friends.php", Output.ToString());
 		
 		Device(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
-		Run("call Sho Friends", "tap FriendCodeBox", "type " + Mine.ToLower(), "tap FriendAdd", "wait 0.5");
+		Added("call Sho Friends", "tap FriendCodeBox", "type " + Mine.ToLower(), "tap FriendAdd");
 		Assert.Equal("Friend added!", Text("FriendEnterBoxBody"));
 		Assert.Equal(1, Saver.GetInt("friends"));
-		Run("tap FriendAdd", "wait 0.5");
+		Added("tap FriendAdd");
 		Assert.Equal("You are friends already", Text("FriendEnterBoxBody"));
 		
 		foreach (string Code in new[] { "ZZZZZZ", Saver.Get("code") })
 		{
-			Run("tap FriendCodeBox", "type " + Code, "tap FriendAdd", "wait 0.5");
+			Added("tap FriendCodeBox", "type " + Code, "tap FriendAdd");
 			Assert.Equal("There is no such code", Text("FriendEnterBoxBody"));
 		}
 		
 		Device(Home);
+		Until(() => Saver.GetInt("Currency") != 0);
 		Assert.Equal(GameServer.Gift, Saver.GetInt("Currency"));
 		
 		Server.Stop();
-		Run("call Sho Friends", "tap FriendCodeBox", "type ZZZZZZ", "tap FriendAdd", "wait 2");
+		Added("call Sho Friends", "tap FriendCodeBox", "type ZZZZZZ", "tap FriendAdd");
 		Assert.Equal("Please try again later", Text("FriendEnterBoxBody"));
 	}
 	
@@ -74,11 +102,11 @@ public class ServerTests : Play
 		Assert.DoesNotContain("claiming.php", Output.ToString());
 		
 		int Kept = Saver.GetInt("prizeString");
-		Run("call HidRec Popup", "call ClaimPrizeHit", "wait 1");
+		Loaded("call HidRec Popup", "call ClaimPrizeHit");
 		Assert.Equal(50 + Kept, Saver.GetInt("Currency"));
 		Assert.True(Shown("Popup"));
 		
-		Run("call HidRec Popup", "call ClaimPrizeHit", "wait 1");
+		Loaded("call HidRec Popup", "call ClaimPrizeHit");
 		Assert.Equal(50 + Kept, Saver.GetInt("Currency"));
 		Assert.False(Shown("Loading") || Shown("Popup"));
 	}
@@ -86,8 +114,8 @@ public class ServerTests : Play
 	[Fact]
 	public void ScoresArePostedAndTheLeaderboardsShowThem ()
 	{
-		Run("call ShowLeaderboards", "wait 1");
-		if (Text("LeaderboardsTitle") != "FRIENDS") Run("tap LeaderboardsArrowRight", "wait 1");
+		Scores("call ShowLeaderboards");
+		if (Text("LeaderboardsTitle") != "FRIENDS") Scores("tap LeaderboardsArrowRight");
 		Assert.Equal("FRIENDS", Text("LeaderboardsTitle"));
 		Assert.True(Shown("LeaderboardsError"));
 		
@@ -104,7 +132,8 @@ public class ServerTests : Play
 		}
 		Settings.DeviceID = Mine;
 		
-		Run("wait 0.5", "tap LeaderboardsArrowLeft", "tap LeaderboardsArrowRight", "wait 1");
+		Answered();
+		Scores("tap LeaderboardsArrowLeft", "tap LeaderboardsArrowRight");
 		Assert.Equal("FRIENDS", Text("LeaderboardsTitle"));
 		Assert.False(Shown("LeaderboardsError"));
 		Assert.StartsWith("Rival11\nRival10\n", Text("LeaderboardsLeftName"));
@@ -112,12 +141,12 @@ public class ServerTests : Play
 		Assert.StartsWith("6.\n", Text("LeaderboardsRightNum"));
 		Assert.EndsWith("<b><color=#47e7ff>Me</color></b>\n", Text("LeaderboardsRightName"));
 		
-		Run("tap LeaderboardsArrowLeft", "wait 1");
+		Scores("tap LeaderboardsArrowLeft");
 		Assert.Equal("WINS", Text("LeaderboardsTitle"));
 		Assert.Equal("7\n", Text("LeaderboardsLeftScore"));
 		
 		Server.Stop();
-		Run("tap LeaderboardsArrowRight", "wait 1");
+		Scores("tap LeaderboardsArrowRight");
 		Assert.True(Shown("LeaderboardsError"));
 		Run("tap LeaderboardsExit");
 		Assert.False(Shown("Leaderboards"));
@@ -132,7 +161,7 @@ public class ServerTests : Play
 		Assert.Equal("FINDING MATCH", Text("LoadingText"));
 		Assert.True(Shown("EXIT"));
 		
-		Host.Run(1);
+		Loaded();
 		Assert.True(Menus.IsSim);
 		Assert.Equal("Rival", Menus.OpponentName);
 		Assert.Equal(42, Menus.RandomSeed);
@@ -140,7 +169,7 @@ public class ServerTests : Play
 		Host.Run(2.5f);
 		Assert.Equal(1, Menus.GameMode);
 		
-		Run("call LoadGame 0", "wait 3", "call FindMatch 2", "wait 5.5");
+		Loaded("call LoadGame 0", "wait 3", "call FindMatch 2");
 		Assert.Equal("MATCHMAKING FAILED", Text("PopupHeadText"));
 		
 		Run("call HidRec Popup", "call FindMatch 1", "tap EXIT", "wait 5.5");
@@ -155,13 +184,15 @@ public class ServerTests : Play
 		Menus.AppendMatchAction(new string('x', 100));
 		Menus.ReportYourSimData();
 		Menus.AppendMatchAction("y");
-		Run("wait 0.3", "call FindMatch 1", "wait 5.5");
+		Answered();
+		Loaded("call FindMatch 1");
 		Assert.Equal("MATCHMAKING FAILED", Text("PopupHeadText"));
 		
 		Settings.DeviceID = "rival";
 		Menus.ReportYourSimData();
 		Settings.DeviceID = SystemInfo.deviceUniqueIdentifier;
-		Run("wait 0.3", "call FindMatch 1", "wait 5.5");
+		Answered();
+		Loaded("call FindMatch 1");
 		Assert.Equal(new string('x', 100) + "y", Menus.MatchActionOpp);
 	}
 	
@@ -171,13 +202,16 @@ public class ServerTests : Play
 		Report("rival", "Rival", 5);
 		Report("rival", "Rival", 6);
 		UnityEngine.Random.InitState(11);
-		Run("call FindMatch 1", "wait 4");
+		Run("call FindMatch 1");
+		Until(() => Menus.GameMode == 1);
 		Assert.Equal(6, Menus.RandomSeed);
 		
 		UnityEngine.Random.InitState(14); // the opponent asks after 0.7 seconds
-		Run("call Sho GameOver", "call RematchProcessBegan", "wait 1");
+		Run("call Sho GameOver", "call RematchProcessBegan");
+		Until(() => Menus.RematchResponse != 0);
 		Assert.Equal("Your opponent wants to play again!", Text("GameOverSpeech"));
-		Run("tap GameOverRematch", "wait 0.1");
+		Run("tap GameOverRematch");
+		Until(() => !Shown("GameOver"));
 		Assert.Equal(5, Menus.RandomSeed);
 		Assert.False(Shown("GameOver"));
 		

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -23,6 +24,9 @@ namespace UnityEngine
 		public string error;
 		private Task Request;
 		
+		// The calls not answered yet, for a host that waits on them
+		public static int Pending;
+		
 		public WWW (string Url, WWWForm Form = null)
 		{
 			url = Url;
@@ -33,6 +37,7 @@ namespace UnityEngine
 		
 		private async Task Send (WWWForm Form)
 		{
+			Interlocked.Increment(ref Pending);
 			string Proxy = Environment.GetEnvironmentVariable("http_proxy");
 			
 			try
@@ -47,6 +52,8 @@ namespace UnityEngine
 			{
 				error = Failure.Message;
 			}
+			
+			Interlocked.Decrement(ref Pending);
 		}
 		
 		public void Dispose () { }
