@@ -364,7 +364,7 @@ public class Menus : MonoBehaviour
 						
 						for (ScrollIndex = 0; ScrollIndex < Scrolls.Length; ScrollIndex++)
 						{
-							if (Scrolls[ScrollIndex].activeInHierarchy == true && CheckButtonTouch(Scrolls[ScrollIndex].guiTexture, ScrollIndex, Touch))
+							if (Scrolls[ScrollIndex].activeInHierarchy == true && CheckButtonTouch(Scrolls[ScrollIndex].guiTexture, -1, Touch))
 							{
 								TouchedObjects[o] = Scrolls[ScrollIndex];
 								o += 1;
@@ -562,11 +562,12 @@ public class Menus : MonoBehaviour
 			ActiveScroll = null;
 	}
 	
+	// A scroll has no touch zone of its own: its slot is -1, and all of it is touched
 	public virtual bool CheckButtonTouch (GUITexture TargetButton, int ButtonArraySlot, CustomTouch Touch)
 	{
 		Vector2 TheScreen = new Vector2(Screen.width, Screen.height);
 		Rect ButtonDimensions;
-		Vector2 TouchZone = ButtonsTouchZones[ButtonArraySlot];
+		Vector2 TouchZone = ButtonArraySlot < 0 ? new Vector2(1,1) : ButtonsTouchZones[ButtonArraySlot];
 			
 		// Calculate dimensions once
 		ButtonDimensions = TargetButton.pixelInset;
@@ -1687,6 +1688,8 @@ public class Menus : MonoBehaviour
 	
 	public virtual void LeaderboardsScoresFailed ()
 	{
+		Hid("Loading");
+		
 		BoardsError.gameObject.SetActive(true);
 		
 		BoardsLeftNum.text		= "";
@@ -1854,11 +1857,16 @@ public class Menus : MonoBehaviour
 	
 	public virtual IEnumerator AchievementsBanner (AchievementClass TheAchievement)
 	{
+		GUITexture PreviousBannerImage = AchievementsBannerImage;
 		AchievementsBannerImage = Menu.Get("AchievementsBannerImage").guiTexture;
 		AchievementsBannerText = Menu.Get("AchievementsBannerText").guiText;
 		
-		AchievementsBannerImageOrigY = (int)AchievementsBannerImage.pixelInset.y;
-		AchievementsBannerTextOrigY = (int)AchievementsBannerText.pixelOffset.y;
+		// The origin is taken once a banner, while it rests: a banner that has run, or runs still, is away from it
+		if (AchievementsBannerImage != PreviousBannerImage)
+		{
+			AchievementsBannerImageOrigY = (int)AchievementsBannerImage.pixelInset.y;
+			AchievementsBannerTextOrigY = (int)AchievementsBannerText.pixelOffset.y;
+		}
 		
 		yield return new WaitForSeconds(0.2f);
 		
@@ -1916,7 +1924,9 @@ public class Menus : MonoBehaviour
 				Count += 1;
 			}
 		
-		return Collector / (Count * 100);
+		if (Count == 0) return 0;
+		
+		return Collector / Count;
 	}
 	
 	public static void InitializeUser ()
@@ -2050,7 +2060,7 @@ public class Menus : MonoBehaviour
 			if (remainingXP > xp) return i;
 		}
 		
-		return 0;
+		return Menu.kMaxLevel;
 	}
 	
 	//======================    Unlocks
@@ -2648,6 +2658,8 @@ public class Menus : MonoBehaviour
 			
 			if (returnFunction != null) returnFunction(result);
 		}
+		
+		call.Dispose();
 	}
 	
 	//======================    Keyboard

@@ -177,6 +177,7 @@ public class MenusTests : Play
 		App.Achievements[0].LocalReported = false;
 		Menus.Achievement("firstwin", 40);
 		Assert.Equal(40, Saver.GetFloat("firstwin"));
+		Assert.Equal(20, Menus.Completion());
 		Assert.False(Shown("AchievementsBanner"));
 		
 		Menus.Achievement("firstwin", 100);
