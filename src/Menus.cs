@@ -2101,6 +2101,7 @@ public class Menus : MonoBehaviour
 	
 	public virtual void RequestFailed ()
 	{
+		Hid("Loading");
 	}
 	
 	public virtual void DataLoaded (string[] data)

@@ -109,6 +109,10 @@ public class ServerTests : Play
 		Loaded("call HidRec Popup", "call ClaimPrizeHit");
 		Assert.Equal(50 + Kept, Saver.GetInt("Currency"));
 		Assert.False(Shown("Loading") || Shown("Popup"));
+		
+		Server.Stop();
+		Loaded("call ClaimPrizeHit");
+		Assert.False(Shown("Loading"));
 	}
 	
 	[Fact]
