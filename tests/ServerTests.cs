@@ -16,13 +16,6 @@ public class ServerTests : Play
 		Until(() => WWW.Pending == 0);
 	}
 	
-	// Runs the commands, then the frames until the leaderboard's scores or its error have come
-	private static void Scores (params string[] Commands)
-	{
-		Run(Commands);
-		Until(() => Shown("LeaderboardsError") || !Shown("Loading"));
-	}
-	
 	// Runs the commands, then the frames until the Loading overlay is gone
 	private static void Loaded (params string[] Commands)
 	{
@@ -118,8 +111,8 @@ public class ServerTests : Play
 	[Fact]
 	public void ScoresArePostedAndTheLeaderboardsShowThem ()
 	{
-		Scores("call ShowLeaderboards");
-		if (Text("LeaderboardsTitle") != "FRIENDS") Scores("tap LeaderboardsArrowRight");
+		Loaded("call ShowLeaderboards");
+		if (Text("LeaderboardsTitle") != "FRIENDS") Loaded("tap LeaderboardsArrowRight");
 		Assert.Equal("FRIENDS", Text("LeaderboardsTitle"));
 		Assert.True(Shown("LeaderboardsError"));
 		
@@ -137,7 +130,7 @@ public class ServerTests : Play
 		Settings.DeviceID = Mine;
 		
 		Answered();
-		Scores("tap LeaderboardsArrowLeft", "tap LeaderboardsArrowRight");
+		Loaded("tap LeaderboardsArrowLeft", "tap LeaderboardsArrowRight");
 		Assert.Equal("FRIENDS", Text("LeaderboardsTitle"));
 		Assert.False(Shown("LeaderboardsError"));
 		Assert.StartsWith("Rival11\nRival10\n", Text("LeaderboardsLeftName"));
@@ -145,12 +138,12 @@ public class ServerTests : Play
 		Assert.StartsWith("6.\n", Text("LeaderboardsRightNum"));
 		Assert.EndsWith("<b><color=#47e7ff>Me</color></b>\n", Text("LeaderboardsRightName"));
 		
-		Scores("tap LeaderboardsArrowLeft");
+		Loaded("tap LeaderboardsArrowLeft");
 		Assert.Equal("WINS", Text("LeaderboardsTitle"));
 		Assert.Equal("7\n", Text("LeaderboardsLeftScore"));
 		
 		Server.Stop();
-		Scores("tap LeaderboardsArrowRight");
+		Loaded("tap LeaderboardsArrowRight");
 		Assert.True(Shown("LeaderboardsError"));
 		Run("tap LeaderboardsExit");
 		Assert.False(Shown("Leaderboards"));
