@@ -53,7 +53,7 @@ public class Menus : MonoBehaviour
 	// Menus
 	private bool[] OriginalState;
 	private Array MenusArray;
-	private GameObject[] ta;
+	private GameObject[] MenuObjects;
 	
 	// Parents
 	private Array ParentsArray;
@@ -642,14 +642,14 @@ public class Menus : MonoBehaviour
 		TraverseMenuHierarchy(GUI.transform);
 
 		int i;
-		ta = new GameObject[MenusArray.length];
+		MenuObjects = new GameObject[MenusArray.length];
 		OriginalState = new bool[MenusArray.length];
 		for (i = 0; i < MenusArray.length; i++)
 		{
-			ta[i] = (GameObject)MenusArray[i];
-			string[] Split = ta[i].name.Split(' ');
-			ta[i].name = Split[0];
-			OriginalState[i] = ta[i].activeSelf;
+			MenuObjects[i] = (GameObject)MenusArray[i];
+			string[] Split = MenuObjects[i].name.Split(' ');
+			MenuObjects[i].name = Split[0];
+			OriginalState[i] = MenuObjects[i].activeSelf;
 		}
 		
 		Parents = new GameObject[ParentsArray.length];
@@ -763,9 +763,9 @@ public class Menus : MonoBehaviour
 	
 	public virtual void RestartMenus ()
 	{
-		for (int i = 0; i < ta.Length; i++)
+		for (int i = 0; i < MenuObjects.Length; i++)
 		{
-			ta[i].SetActive(OriginalState[i]);
+			MenuObjects[i].SetActive(OriginalState[i]);
 		}
 	}
 	
@@ -1629,15 +1629,15 @@ public class Menus : MonoBehaviour
 		
 		BoardsError.gameObject.SetActive(false);
 		
-		string[] temp			= Message[0].Split(',');
+		string[] Entries		= Message[0].Split(',');
 		
 		string Names			= null;
 		string Scores			= null;
 		string Numbers			= null;
 		
-		for (int i = 0; i < temp.Length; i++)
+		for (int i = 0; i < Entries.Length; i++)
 		{
-			string[] SubString = temp[i].Split('-');
+			string[] SubString = Entries[i].Split('-');
 			
 			if (SubString.Length < 2) {
 				LeaderboardsScoresFailed();
@@ -1653,7 +1653,7 @@ public class Menus : MonoBehaviour
 		BoardsLeftScore.text	= Scores;
 		BoardsLeftNum.text		= Numbers;
 		
-		temp					= Message[1].Split(',');
+		Entries					= Message[1].Split(',');
 		
 		Names					= "";
 		Scores					= "";
@@ -1661,9 +1661,9 @@ public class Menus : MonoBehaviour
 		
 		int myRank				= int.Parse(Message[2]);
 		
-		for (int i = 0; i < temp.Length; i++)
+		for (int i = 0; i < Entries.Length; i++)
 		{
-			string[] SubString	= temp[i].Split('-');
+			string[] SubString	= Entries[i].Split('-');
 
 			if (i != 6 || SubString[0] != WWW.EscapeURL(PlayerName))
 			{
@@ -1750,8 +1750,8 @@ public class Menus : MonoBehaviour
 		form.AddField("cat", catNum.ToString());
 		form.AddField("score", score.ToString());
 		
-		int VeirificationCode = (name.Length + 32) * 3 + (((App.SystemName.Length + 7) * (App.SystemName.Length + 2) * (catNum + 4)) + (catNum + 9) * (score + 31));
-		form.AddField("vcode", VeirificationCode.ToString());
+		int VerificationCode = (name.Length + 32) * 3 + (((App.SystemName.Length + 7) * (App.SystemName.Length + 2) * (catNum + 4)) + (catNum + 9) * (score + 31));
+		form.AddField("vcode", VerificationCode.ToString());
 		
 		WWW www = new WWW("http://games.example/System/Soards.php", form);
 	}
@@ -2188,9 +2188,9 @@ public class Menus : MonoBehaviour
 			int CharCode;
 			int Sum = 0;
 			
-			for (int ChR = 0; ChR < 6; ChR++)
+			for (int i = 0; i < 6; i++)
 			{
-				CharCode = FriendCode[ChR];
+				CharCode = FriendCode[i];
 				Sum += CharCode;
 			}
 			
