@@ -421,10 +421,8 @@ public class Menus : MonoBehaviour
 								ClosestObject.guiTexture.color = new Color(0.25f,0.25f,0.25f,ClosestObject.guiTexture.color.a);
 								
 								if (HighlightedButton.name == "EXIT") {
-									float exitAlpha = HighlightedButton.guiTexture.color.a + 0.15f;
-									
 									Color exitColor = HighlightedButton.guiTexture.color;
-									exitColor.a = exitAlpha;
+									exitColor.a += 0.15f;
 									HighlightedButton.guiTexture.color = exitColor;
 								}
 								
@@ -756,7 +754,7 @@ public class Menus : MonoBehaviour
 		int num = 0;
 		
 		if (int.TryParse(SelectedButton.Substring(SelectedButton.Length - 2, 2), out num))
-			return int.Parse(SelectedButton.Substring(SelectedButton.Length - 2, 2));
+			return num;
 		else
 			return int.Parse(SelectedButton.Substring(SelectedButton.Length - 1, 1));
 	}
@@ -1743,8 +1741,7 @@ public class Menus : MonoBehaviour
 	{
 		WWWForm form = new WWWForm();
 		
-		string DeviceID = Settings.DeviceID;
-		form.AddField("uID", DeviceID);
+		form.AddField("uID", Settings.DeviceID);
 		form.AddField("tag", name);
 		form.AddField("game", App.SystemName);
 		form.AddField("cat", catNum.ToString());
@@ -2090,8 +2087,7 @@ public class Menus : MonoBehaviour
 		}
 		else
 		{
-			string DeviceID = Settings.DeviceID;
-			DeviceID = WWW.EscapeURL(DeviceID);
+			string DeviceID = WWW.EscapeURL(Settings.DeviceID);
 			
 			int vcode = (DeviceID.Length + 2) * (DeviceID.Length + 5) * ((DeviceID.Length + 1));
 			
@@ -2108,7 +2104,7 @@ public class Menus : MonoBehaviour
 	{
 		Menu.Hid("Loading");
 		
-		int ResponseCode = int.Parse(data[0].ToString());
+		int ResponseCode = int.Parse(data[0]);
 		
 		if (ResponseCode == 1)
 		{
@@ -2185,13 +2181,11 @@ public class Menus : MonoBehaviour
 			Get("FriendAdd").gameObject.SetActive(false);
 			
 			// The request carries a verification value derived from the character codes of the friend code
-			int CharCode;
 			int Sum = 0;
 			
 			for (int i = 0; i < 6; i++)
 			{
-				CharCode = FriendCode[i];
-				Sum += CharCode;
+				Sum += FriendCode[i];
 			}
 			
 			int verification = (Settings.DeviceID.Length + 2) * 3 + (Sum+3) * (Sum+5) + 1;
