@@ -1858,7 +1858,7 @@ public class Menus : MonoBehaviour
 		AchievementsBannerImage = Menu.Get("AchievementsBannerImage").guiTexture;
 		AchievementsBannerText = Menu.Get("AchievementsBannerText").guiText;
 		
-		// The origin is taken once a banner, while it rests: a banner that has run, or runs still, is away from it
+		// The origin is taken once per banner object, while it rests: a banner that has run, or is running, is away from it
 		if (AchievementsBannerImage != PreviousBannerImage)
 		{
 			AchievementsBannerImageOrigY = (int)AchievementsBannerImage.pixelInset.y;
